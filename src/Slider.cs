@@ -289,7 +289,7 @@ namespace CyveDex.Controls
 		{
 			if(Enabled && Capture && needle.Enabled)
 			{
-				if(needle.UpdateOnDrag) SetValueFromInput(e.X, e.Y, true);
+				if(!needle.UpdateOnDrag) SetValueFromInput(e.X, e.Y, true);
 				// AutoReturn snaps the needle back to its default value on release, after any
 				// final value has been set.
 				if(needle.AutoReturn) needle.Value = needle.DefaultValue;

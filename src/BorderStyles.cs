@@ -1,0 +1,10 @@
+namespace CyveDex.Controls
+{
+	/// <summary>
+	/// Styles of a border
+	/// </summary>
+	public enum BorderStyles
+	{
+		Solid
+	}
+}

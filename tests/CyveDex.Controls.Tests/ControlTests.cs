@@ -73,18 +73,25 @@ namespace CyveDex.Controls.Tests
 
 		#region Slider
 
+		/// <summary>
+		/// The centre row of the needle drawn in a vertical Slider.
+		/// </summary>
+		private static int NeedleRow(Slider slider, Bitmap bitmap)
+		{
+			int top = -1;
+			for(int y=0; y<bitmap.Height && top<0; y++)
+				if(bitmap.GetPixel(30, y).ToArgb()==slider.Needle.Color.ToArgb()) top = y;
+			return(top+slider.Needle.Width/2);
+		}
+
 		[Fact]
 		public void DrawnNeedleStandsAtItsValue()
 		{
 			Slider slider = new Slider();
 			Host(slider);
 			slider.Needle.Value = 75;
-			Bitmap bitmap = Draw(slider);
-			int top = -1;
-			for(int y=0; y<bitmap.Height && top<0; y++)
-				if(bitmap.GetPixel(30, y).ToArgb()==slider.Needle.Color.ToArgb()) top = y;
 			// 75 of 0..100 stands a quarter down the track, which is inset by half a label at each end.
-			Assert.InRange(top+slider.Needle.Width/2, 48, 58);
+			Assert.InRange(NeedleRow(slider, Draw(slider)), 48, 58);
 		}
 
 		[Fact]
@@ -129,6 +136,13 @@ namespace CyveDex.Controls.Tests
 			slider.Connect();
 			level.Value = new CyveDex.Values.Double(150);
 			Assert.Equal(150.0, slider.Needle.Value);
+			// The queued repaint draws the needle on the screen, 150 of 0..200 a quarter down.
+			Application.DoEvents();
+			Bitmap screen = new Bitmap(slider.Width, slider.Height);
+			Graphics g = Graphics.FromImage(screen);
+			g.CopyFromScreen(slider.PointToScreen(Point.Empty), Point.Empty, slider.Size);
+			g.Dispose();
+			Assert.InRange(NeedleRow(slider, screen), 48, 58);
 			Assert.Equal("Tank level", slider.ToolTipText);
 			Assert.Equal(200.0, slider.Scale.Maximum);
 			// A disconnected needle no longer follows its channel.

@@ -32,11 +32,6 @@ namespace CyveDex.Controls
 		/// </summary>
 		public event ObjectSearchEventHandler ObjectSearch;
 
-		public Control()
-		{
-			CalculateDisplayRectangle();
-		}
-
 		protected override void Dispose(bool disposing)
 		{
 			if(disposing) toolTip.Dispose();

@@ -94,13 +94,22 @@ namespace CyveDex.Controls.Tests
 			Assert.InRange(NeedleRow(slider, Draw(slider)), 48, 58);
 		}
 
-		[Fact]
-		public void DragSetsValueAndWritesChannel()
+		/// <summary>
+		/// A hosted Slider whose needle is connected to the channel "Tank.Level" (0..200).
+		/// </summary>
+		private Slider HostOnLevel()
 		{
 			Slider slider = new Slider();
 			Host(slider);
 			slider.Needle.Source = "Tank.Level";
 			slider.Connect();
+			return(slider);
+		}
+
+		[Fact]
+		public void DragSetsValueAndWritesChannel()
+		{
+			Slider slider = HostOnLevel();
 			Mouse(slider, "OnMouseDown", 40, 100);
 			Assert.Equal(100.0, level.Value.ToDouble());
 			Mouse(slider, "OnMouseMove", 40, 0);
@@ -112,11 +121,8 @@ namespace CyveDex.Controls.Tests
 		[Fact]
 		public void WithoutUpdateOnDragOnlyTheReleaseCommits()
 		{
-			Slider slider = new Slider();
-			Host(slider);
+			Slider slider = HostOnLevel();
 			slider.Needle.UpdateOnDrag = false;
-			slider.Needle.Source = "Tank.Level";
-			slider.Connect();
 			int writes = level.Writes;
 			Mouse(slider, "OnMouseDown", 40, 0);
 			Mouse(slider, "OnMouseMove", 40, 190);
@@ -130,10 +136,7 @@ namespace CyveDex.Controls.Tests
 		[Fact]
 		public void ChannelChangeMovesNeedleAndSetsFormat()
 		{
-			Slider slider = new Slider();
-			Host(slider);
-			slider.Needle.Source = "Tank.Level";
-			slider.Connect();
+			Slider slider = HostOnLevel();
 			level.Value = new CyveDex.Values.Double(150);
 			Assert.Equal(150.0, slider.Needle.Value);
 			// The queued repaint draws the needle on the screen, 150 of 0..200 a quarter down.

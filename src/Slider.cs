@@ -223,7 +223,7 @@ namespace CyveDex.Controls
 		/// A needle in its default state is left out of the designer-generated code.
 		/// </summary>
 		private bool ShouldSerializeNeedle(){if(needle.IsDefaultState()) return(false); else return(true);}
-		public void ResetNeedle()			{needle = new SliderNeedle();}
+		public void ResetNeedle()			{Needle = new SliderNeedle();}
 		#endregion
 
 		#region UseSourceFormat

@@ -112,7 +112,15 @@ namespace CyveDex.Controls
 		/// The scale is always written by the designer, because its content is serialized in place.
 		/// </summary>
 		private bool ShouldSerializeScale()	{return(true);}
-		public void ResetScale()			{scale = new Scale();}
+		public void ResetScale()
+		{
+			scale.PropertyChanged	-= propertyHdlr;
+			scale.ObjectSearch		-= searchHdlr;
+			scale					= new Scale();
+			scale.PropertyChanged	+= propertyHdlr;
+			scale.ObjectSearch		+= searchHdlr;
+			AddToQueue(true);
+		}
 		#endregion
 
 		#region Orientation

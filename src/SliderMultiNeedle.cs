@@ -217,7 +217,7 @@ namespace CyveDex.Controls
 		/// A collection in its default state is left out of the designer-generated code.
 		/// </summary>
 		private bool ShouldSerializeNeedles(){if(needles.IsDefaultState()) return(false); else return(true);}
-		public void ResetNeedles()			{needles = new SliderNeedleCollection();}
+		public void ResetNeedles()			{Needles = new SliderNeedleCollection();}
 		#endregion
 
 		#region UseSourceFormat

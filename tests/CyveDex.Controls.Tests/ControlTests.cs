@@ -69,6 +69,19 @@ namespace CyveDex.Controls.Tests
 			Send(control, "OnDragDrop", new DragEventArgs(new DataObject(DataFormats.Text, text), 0, screen.X, screen.Y, DragDropEffects.Copy, DragDropEffects.Copy));
 		}
 
+		/// <summary>
+		/// Runs the queued repaints, then reads the control back from the screen.
+		/// </summary>
+		private static Bitmap ReadScreen(System.Windows.Forms.Control control)
+		{
+			Application.DoEvents();
+			Bitmap screen = new Bitmap(control.Width, control.Height);
+			Graphics g = Graphics.FromImage(screen);
+			g.CopyFromScreen(control.PointToScreen(Point.Empty), Point.Empty, control.Size);
+			g.Dispose();
+			return(screen);
+		}
+
 		#endregion
 
 		#region Slider
@@ -140,12 +153,7 @@ namespace CyveDex.Controls.Tests
 			level.Value = new CyveDex.Values.Double(150);
 			Assert.Equal(150.0, slider.Needle.Value);
 			// The queued repaint draws the needle on the screen, 150 of 0..200 a quarter down.
-			Application.DoEvents();
-			Bitmap screen = new Bitmap(slider.Width, slider.Height);
-			Graphics g = Graphics.FromImage(screen);
-			g.CopyFromScreen(slider.PointToScreen(Point.Empty), Point.Empty, slider.Size);
-			g.Dispose();
-			Assert.InRange(NeedleRow(slider, screen), 48, 58);
+			Assert.InRange(NeedleRow(slider, ReadScreen(slider)), 48, 58);
 			Assert.Equal("Tank level", slider.ToolTipText);
 			Assert.Equal(200.0, slider.Scale.Maximum);
 			// A disconnected needle no longer follows its channel.
@@ -173,6 +181,32 @@ namespace CyveDex.Controls.Tests
 			Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(40, 60).ToArgb());
 			Assert.Equal(Color.Yellow.ToArgb(), bitmap.GetPixel(40, 130).ToArgb());
 			Assert.Equal(slider.Needle.FillColor.ToArgb(), bitmap.GetPixel(40, 170).ToArgb());
+		}
+
+		[Fact]
+		public void DesignerResetPartsAreStillFollowed()
+		{
+			Slider slider = new Slider();
+			Host(slider);
+			PropertyDescriptorCollection properties = TypeDescriptor.GetProperties(slider);
+			// A change of the reset scale repaints the control: 150 of 0..200 a quarter down.
+			properties["Scale"].ResetValue(slider);
+			slider.Needle.Value = 150;
+			Application.DoEvents();
+			slider.Scale.Maximum = 200;
+			Assert.InRange(NeedleRow(slider, ReadScreen(slider)), 48, 58);
+			// The reset needle still asks the host for its channel.
+			properties["Needle"].ResetValue(slider);
+			slider.Needle.Source = "Tank.Level";
+			slider.Connect();
+			Assert.Same(level, slider.Needle.SourceChannel);
+
+			SliderMultiNeedle multi = new SliderMultiNeedle();
+			Host(multi);
+			TypeDescriptor.GetProperties(multi)["Needles"].ResetValue(multi);
+			multi.Needles[0].Source = "Tank.Level";
+			multi.Connect();
+			Assert.Same(level, multi.Needles[0].SourceChannel);
 		}
 
 		#endregion

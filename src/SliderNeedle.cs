@@ -10,12 +10,12 @@ namespace CyveDex.Controls
 	/// </summary>
 	public class SliderNeedle : Needle
 	{
-		private double _currentValue = 0.0;
+		private double _currentFraction = 0.0;
 		/// <summary>
 		/// Starts at -1, outside 0..1, so the first CalculatePosition that sees a changed value
 		/// requests a redraw.
 		/// </summary>
-		private double _lastValue = -1.0;
+		private double _lastFraction = -1.0;
 		/// <summary>
 		/// Set only by the draw methods, so capture tests use the position from the last paint, not
 		/// the latest value.
@@ -147,8 +147,8 @@ namespace CyveDex.Controls
 		public SliderNeedle()
 		{
 			_style = SliderNeedleStyles.Handle;
-			_currentValue = 0.0;
-			_lastValue = -1.0;
+			_currentFraction = 0.0;
+			_lastFraction = -1.0;
 			_currentPixel = 0;
 		}
 
@@ -202,34 +202,34 @@ namespace CyveDex.Controls
 				else
 				{
 					// A non-Double value yields -1 and always requests a redraw.
-					_currentValue = -1.0;
+					_currentFraction = -1.0;
 					return true;
 				}
 			}
 			fraction = ValueToFraction(value, objScale);
 			if (fraction > 1.0)
-				_currentValue = 1.03;
+				_currentFraction = 1.03;
 			else if (fraction < 0.0)
-				_currentValue = -0.03;
+				_currentFraction = -0.03;
 			else
-				_currentValue = fraction;
-			if (this._lastValue != this._currentValue)
+				_currentFraction = fraction;
+			if (this._lastFraction != this._currentFraction)
 			{
 				// If the last drawn position was out of range, any change forces a redraw.
-				if ((this._lastValue > 1.0) || (this._lastValue < 0.0))
+				if ((this._lastFraction > 1.0) || (this._lastFraction < 0.0))
 					RequestRedraw = true;
 				else
 				{
 					double pixelA, pixelB;
 					if (Orientation == ScaleOrientations.Horizontal)
 					{
-						pixelA = DrawRect.Width * this._currentValue;
-						pixelB = DrawRect.Width * this._lastValue;
+						pixelA = DrawRect.Width * this._currentFraction;
+						pixelB = DrawRect.Width * this._lastFraction;
 					}
 					else
 					{
-						pixelA = DrawRect.Height * this._currentValue;
-						pixelB = DrawRect.Height * this._lastValue;
+						pixelA = DrawRect.Height * this._currentFraction;
+						pixelB = DrawRect.Height * this._lastFraction;
 					}
 					double pixels = Math.Abs(pixelA - pixelB);
 					// Moves of one pixel or less are ignored; on a 300-pixel track a change of
@@ -275,7 +275,7 @@ namespace CyveDex.Controls
 				}
 				// Recorded only when visible, so a hidden needle keeps requesting redraws until it
 				// is shown.
-				_lastValue = _currentValue;
+				_lastFraction = _currentFraction;
 			}
 		}
 		void DrawNeedleHandle(Graphics g, double start, double finish, Scale objScale, ScaleOrientations Orientation, double Offset)
@@ -292,21 +292,21 @@ namespace CyveDex.Controls
 				outerRect.Height = _width;
 				if (objScale.AntiClockwise)
 				{
-					if (_currentValue < 0.0)
+					if (_currentFraction < 0.0)
 						outerRect.Y = ScaleY(Offset) - 8 - _width / 2;
-					else if (_currentValue > 1.0)
+					else if (_currentFraction > 1.0)
 						outerRect.Y = ScaleY(1.0 - Offset) + 8 - _width / 2;
 					else
-						outerRect.Y = ScaleY(Offset + (1 - 2 * Offset) * _currentValue) - _width / 2;
+						outerRect.Y = ScaleY(Offset + (1 - 2 * Offset) * _currentFraction) - _width / 2;
 				}
 				else
 				{
-					if (_currentValue < 0.0)
+					if (_currentFraction < 0.0)
 						outerRect.Y = ScaleY(1.0 - Offset) + 8 - _width / 2;
-					else if (_currentValue > 1.0)
+					else if (_currentFraction > 1.0)
 						outerRect.Y = ScaleY(Offset) - 8 - _width / 2;
 					else
-						outerRect.Y = ScaleY(1.0 - Offset - (1 - 2 * Offset) * _currentValue) - _width / 2;
+						outerRect.Y = ScaleY(1.0 - Offset - (1 - 2 * Offset) * _currentFraction) - _width / 2;
 				}
 				_currentPixel = outerRect.Y + _width / 2;
 			}
@@ -316,9 +316,9 @@ namespace CyveDex.Controls
 				outerRect.Height = (int)((double)yScale * (finish - start));
 				outerRect.Width = _width;
 				if (objScale.AntiClockwise)
-					outerRect.X = ScaleX(1 - Offset - (1 - 2 * Offset) * _currentValue) - _width / 2;
+					outerRect.X = ScaleX(1 - Offset - (1 - 2 * Offset) * _currentFraction) - _width / 2;
 				else
-					outerRect.X = ScaleX(Offset + (1 - 2 * Offset) * _currentValue) - _width / 2;
+					outerRect.X = ScaleX(Offset + (1 - 2 * Offset) * _currentFraction) - _width / 2;
 				_currentPixel = outerRect.X + _width / 2;
 			}
 			g.FillRectangle(brush, outerRect);
@@ -371,21 +371,21 @@ namespace CyveDex.Controls
 				}
 				if (!objScale.AntiClockwise)
 				{
-					if (_currentValue < 0.0)
+					if (_currentFraction < 0.0)
 						needlePoints[3].Y = ScaleY(1.0 - Offset) + 8;
-					else if (_currentValue > 1.0)
+					else if (_currentFraction > 1.0)
 						needlePoints[3].Y = ScaleY(Offset) - 8;
 					else
-						needlePoints[3].Y = ScaleY((1.0 - Offset) - (1 - 2 * Offset) * _currentValue);
+						needlePoints[3].Y = ScaleY((1.0 - Offset) - (1 - 2 * Offset) * _currentFraction);
 				}
 				else
 				{
-					if (_currentValue < 0.0)
+					if (_currentFraction < 0.0)
 						needlePoints[3].Y = ScaleY(Offset) - 8;
-					else if (_currentValue > 1.0)
+					else if (_currentFraction > 1.0)
 						needlePoints[3].Y = ScaleY(1.0 - Offset) + 8;
 					else
-						needlePoints[3].Y = ScaleY(Offset + (1 - 2 * Offset) * _currentValue);
+						needlePoints[3].Y = ScaleY(Offset + (1 - 2 * Offset) * _currentFraction);
 				}
 				// The shaft is half the needle width and the head is the full width, both centred
 				// on the tip.
@@ -410,9 +410,9 @@ namespace CyveDex.Controls
 					needlePoints[3].Y = ScaleY(start);
 				}
 				if (objScale.AntiClockwise)
-					needlePoints[3].X = ScaleX(1d - Offset - (1d - 2d * Offset) * _currentValue);
+					needlePoints[3].X = ScaleX(1d - Offset - (1d - 2d * Offset) * _currentFraction);
 				else
-					needlePoints[3].X = ScaleX(Offset + (1d - 2d * Offset) * _currentValue);
+					needlePoints[3].X = ScaleX(Offset + (1d - 2d * Offset) * _currentFraction);
 				needlePoints[0].X = needlePoints[1].X = needlePoints[3].X - _width / 4;
 				needlePoints[5].X = needlePoints[6].X = needlePoints[3].X + _width / 4;
 				needlePoints[2].X = needlePoints[3].X - _width / 2;
@@ -437,21 +437,21 @@ namespace CyveDex.Controls
 				p2.X = ScaleX(finish);
 				if (objScale.AntiClockwise)
 				{
-					if (_currentValue < 0.0)
+					if (_currentFraction < 0.0)
 						p1.Y = ScaleY(Offset) - 8;
-					else if (_currentValue > 1.0)
+					else if (_currentFraction > 1.0)
 						p1.Y = ScaleY(1d - Offset) + 8;
 					else
-						p1.Y = ScaleY(Offset + (1 - 2 * Offset) * _currentValue);
+						p1.Y = ScaleY(Offset + (1 - 2 * Offset) * _currentFraction);
 				}
 				else
 				{
-					if (_currentValue < 0.0)
+					if (_currentFraction < 0.0)
 						p1.Y = ScaleY(1d - Offset) + 8;
-					else if (_currentValue > 1.0)
+					else if (_currentFraction > 1.0)
 						p1.Y = ScaleY(Offset) - 8;
 					else
-						p1.Y = ScaleY(1d - Offset - (1 - 2 * Offset) * _currentValue);
+						p1.Y = ScaleY(1d - Offset - (1 - 2 * Offset) * _currentFraction);
 				}
 				p2.Y = p1.Y;
 				_currentPixel = p2.Y;
@@ -462,9 +462,9 @@ namespace CyveDex.Controls
 				// Adds one pixel to the line's far end.
 				p2.Y = ScaleY(finish) + 1;
 				if (objScale.AntiClockwise)
-					p1.X = ScaleX(1d - Offset - (1d - 2d * Offset) * _currentValue);
+					p1.X = ScaleX(1d - Offset - (1d - 2d * Offset) * _currentFraction);
 				else
-					p1.X = ScaleX(Offset + (1d - 2d * Offset) * _currentValue);
+					p1.X = ScaleX(Offset + (1d - 2d * Offset) * _currentFraction);
 				p2.X = p1.X;
 				_currentPixel = p2.X;
 			}
@@ -504,18 +504,18 @@ namespace CyveDex.Controls
 					if (this._centred)
 					{
 						drawfrom = objScale.ValueToFraction(_centrePoint);
-						if (_currentValue >= drawfrom)
-							drawtill = _currentValue;
+						if (_currentFraction >= drawfrom)
+							drawtill = _currentFraction;
 						else
 						{
 							drawtill = drawfrom;
-							drawfrom = _currentValue;
+							drawfrom = _currentFraction;
 						}
 					}
 					else
 					{
 						drawfrom = 0.0;
-						drawtill = _currentValue;
+						drawtill = _currentFraction;
 					}
 				}
 				else

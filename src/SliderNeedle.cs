@@ -313,7 +313,7 @@ namespace CyveDex.Controls
 			else
 			{
 				outerRect.Y = ScaleY(start);
-				outerRect.Height = (int)((double)yScale * (finish - start));
+				outerRect.Height = (int)(yScale * (finish - start));
 				outerRect.Width = _width;
 				if (objScale.AntiClockwise)
 					outerRect.X = ScaleX(1 - Offset - (1 - 2 * Offset) * _currentFraction) - _width / 2;
@@ -352,7 +352,7 @@ namespace CyveDex.Controls
 			// Seven points: the tip at index 3, shaft corners at 0/1 and 5/6, barb tips at 2 and
 			// 4. The head takes 0.06 of the control width or height.
 			Point[] needlePoints = new Point[7];
-			System.Drawing.Brush brush = new System.Drawing.SolidBrush(color);
+			Brush brush = new SolidBrush(color);
 			g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
 
 			if (Orientation == ScaleOrientations.Vertical)
@@ -468,7 +468,7 @@ namespace CyveDex.Controls
 				p2.X = p1.X;
 				_currentPixel = p2.X;
 			}
-			System.Drawing.Pen pen = new System.Drawing.Pen(color, (float)_width);
+			Pen pen = new Pen(color, _width);
 			g.DrawLine(pen, p1, p2);
 			pen.Dispose();
 		}
@@ -496,7 +496,7 @@ namespace CyveDex.Controls
 				double fraction;
 				Threshold nextMarkColor = null;
 				Rectangle paintRect = new Rectangle();
-                System.Drawing.SolidBrush fillBrush = new System.Drawing.SolidBrush(fillColor);
+				SolidBrush fillBrush = new SolidBrush(fillColor);
 				if (this.fillStyle != FillStyles.UpdateOnly)
 				{
 					// Centred fill runs between CentrePoint and the value, whichever is lower

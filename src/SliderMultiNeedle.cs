@@ -101,7 +101,6 @@ namespace CyveDex.Controls
 			// to decide demo mode.
 			demoMode = !LicenseManager.IsValid(GetType(), this, out license) || license.LicenseKey!="Run";
 			
-			captureIndex = -1;
 			// A new collection already holds one default needle.
 			needles = new SliderNeedleCollection();
 			needles.PropertyChanged	+= propertyHdlr;

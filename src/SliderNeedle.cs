@@ -147,9 +147,6 @@ namespace CyveDex.Controls
 		public SliderNeedle()
 		{
 			_style = SliderNeedleStyles.Handle;
-			_currentFraction = 0.0;
-			_lastFraction = -1.0;
-			_currentPixel = 0;
 		}
 
 		/// <summary>

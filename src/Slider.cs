@@ -142,7 +142,7 @@ namespace CyveDex.Controls
 
 		#endregion
 
-		#region Ovverriden methods/properties
+		#region Overridden methods/properties
 
 		protected override void Repaint(bool FullRedraw, Graphics g)
 		{

@@ -136,12 +136,12 @@ namespace CyveDex.Controls
 			}
 			set
 			{
-				ScaleOrientations Value;
-				if(value==Orientation.Horizontal) Value  = ScaleOrientations.Horizontal;
-				else Value = ScaleOrientations.Vertical;
-				if(orientation!=Value)
+				ScaleOrientations newOrientation;
+				if(value==Orientation.Horizontal) newOrientation = ScaleOrientations.Horizontal;
+				else newOrientation = ScaleOrientations.Vertical;
+				if(orientation!=newOrientation)
 				{
-					orientation = Value;
+					orientation = newOrientation;
 					// Orientation changes the whole layout, so a full redraw is queued. Other
 					// property changes queue a partial one.
 					AddToQueue(true);

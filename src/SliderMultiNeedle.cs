@@ -140,7 +140,7 @@ namespace CyveDex.Controls
 
 		#endregion
 
-		#region Ovverriden methods/properties
+		#region Overridden methods/properties
 
 		protected override void Repaint(bool FullRedraw, Graphics g)
 		{
@@ -417,16 +417,16 @@ namespace CyveDex.Controls
 
 		public bool CalculatePosition(Rectangle DrawRect, Scale Scale, ScaleOrientations Orientation, out bool DrawAll)
 		{
-			bool Redrawall = false;
+			bool RequestRedraw = false;
 			DrawAll = false;
 			foreach(SliderNeedle needle in this)
 			{
-				if(needle.CalculatePosition(DrawRect, Scale, Orientation)) Redrawall = true;
+				if(needle.CalculatePosition(DrawRect, Scale, Orientation)) RequestRedraw = true;
 				// The background rebuild flag is set by fill style alone, whether or not that
 				// needle moved.
 				if(needle.FillEnabled && needle.FillStyle!=FillStyles.Bar) DrawAll = true;
 			}
-			return(Redrawall);
+			return(RequestRedraw);
 		}
 
 		#region ConverterClass
